@@ -182,7 +182,7 @@ namespace TerraAdmin
                             MessageBoxImage.Information);
         }
 
-        private string GetMacAddress()
+        internal string GetMacAddress()
         {
             // Takes the first interface that is up, formatted as uppercase hex without separators;
             // yields null when none is up, which the string concatenation in ValidateLicenseKey
@@ -193,7 +193,7 @@ namespace TerraAdmin
                 .FirstOrDefault();
         }
 
-        private bool ValidateLicenseKey(string licenseKey, string macAddress)
+        internal bool ValidateLicenseKey(string licenseKey, string macAddress)
         {
             // Expects 17 characters with a dash at index 8: eight characters, the dash, then eight
             // characters.

@@ -106,10 +106,10 @@ public class DatabaseManager
             IstPaechter BOOLEAN
         )";
 
-            // The foreign keys are declarations only as far as this class goes: SQLite checks them
-            // only on connections that switch foreign key enforcement on, and the connection
-            // strings here do not, so deletes and inserts are not blocked by them. That is also
-            // why Feldstuecke can name Kastralgemeinden before that table is created.
+            // The bundled native SQLite (e_sqlite3) checks foreign keys on every connection, so a
+            // person or community that parcels still name cannot be deleted; the callers delete
+            // the parcels first or ask IsKatastralgemeindeReferenced. Feldstuecke can still name
+            // Kastralgemeinden before that table is created, as the check runs on writes only.
             string createFeldstueckeTable = @"
         CREATE TABLE IF NOT EXISTS Feldstuecke (
             FeldstueckID INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -265,8 +265,8 @@ public class DatabaseManager
 
 
     /// <summary>
-    /// Only the person row is removed. Parcels still naming this id as lessee or lessor stay in
-    /// Feldstuecke and then drop out of every query below that joins Personen with an inner JOIN.
+    /// Only the person row is removed; while parcels still name this id as lessee or lessor, the
+    /// foreign key check makes the delete throw.
     /// </summary>
     public void DeletePerson(int personenId)
     {
@@ -487,8 +487,8 @@ public class DatabaseManager
     }
 
     /// <summary>
-    /// Does not call IsKatastralgemeindeReferenced itself; parcels that still hold this id stay in
-    /// Feldstuecke and then vanish from every query that joins Kastralgemeinden.
+    /// Does not call IsKatastralgemeindeReferenced itself; while parcels still hold this id, the
+    /// foreign key check makes the delete throw.
     /// </summary>
     public void DeleteKastralgemeinde(int gemeindeId)
     {

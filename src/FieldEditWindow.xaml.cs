@@ -37,7 +37,7 @@ namespace TerraAdmin
         public Feldstueck CurrentFeldstueck { get; private set; }
         /// <summary>
         /// Starts as true to match the button's initial caption; each click on the toggle button
-        /// flips it and swaps the caption.
+        /// flips it and swaps the caption. Saving reads it in GetPachtwertProHektar.
         /// </summary>
         private bool isPachtwertProHektarModus = true;
 
@@ -253,6 +253,7 @@ namespace TerraAdmin
                 // length and index i pairs a plot number with its area.
                 var parsedGrundstuecksnummern = grundstuecksnummern.Split(';');
                 var parsedFlaechen = flaechen.Split(';').Select(double.Parse).ToArray();
+                double pachtwert = GetPachtwertProHektar(parsedFlaechen.Sum());
 
                 // One record per plot number, all sharing lessee, lessor, municipality,
                 // designation, dates, rent and exchange partner; "12;13" with "5;7" adds plot 12
@@ -271,7 +272,7 @@ namespace TerraAdmin
                         Flaeche = parsedFlaechen[i],
                         Beginn = dpBeginn.SelectedDate ?? DateTime.MinValue,
                         Ende = dpEnde.SelectedDate ?? DateTime.MaxValue,
-                        Pachtwert = double.Parse(txtPachtwert.Text),
+                        Pachtwert = pachtwert,
                         Tauschpartner = txtTauschpartner.Text
                     };
 
@@ -291,6 +292,17 @@ namespace TerraAdmin
             }
         }
 
+
+        /// <summary>
+        /// Pachtwert is stored per hectare, as the prints multiply it by the area. In "Gesamtpacht"
+        /// mode the typed total is divided by the entry's total area, e.g. 600 over 2 + 1 ha gives
+        /// 200 per hectare.
+        /// </summary>
+        private double GetPachtwertProHektar(double gesamtflaeche)
+        {
+            double pachtwert = double.Parse(txtPachtwert.Text);
+            return isPachtwertProHektarModus ? pachtwert : pachtwert / gesamtflaeche;
+        }
 
         /// <summary>
         /// Aktualisiert die Daten eines ausgewählten Feldstücks.
@@ -317,7 +329,7 @@ namespace TerraAdmin
                 // through TrySaveEntries.
                 feldstueck.Beginn = dpBeginn.SelectedDate ?? DateTime.MinValue;
                 feldstueck.Ende = dpEnde.SelectedDate ?? DateTime.MaxValue;
-                feldstueck.Pachtwert = double.Parse(txtPachtwert.Text);
+                feldstueck.Pachtwert = GetPachtwertProHektar(feldstueck.Flaeche);
                 feldstueck.Tauschpartner = txtTauschpartner.Text;
 
                 dbManager.UpdateFeldstueck(feldstueck);

@@ -20,7 +20,6 @@ using System.Windows.Controls;
 using TerraAdmin.Models;
 using System.Windows.Documents;
 using System.Windows.Input;
-using TerraAdmin.Data;
 using Microsoft.Win32;
 
 namespace TerraAdmin
@@ -544,6 +543,7 @@ namespace TerraAdmin
                         KastralgemeindeID = Convert.ToInt32(row["KastralgemeindeID"]),
                         Flaeche = Convert.ToDouble(row["Flaeche"]),
                         Beginn = Convert.ToDateTime(row["Beginn"]),
+                        Ende = row["Ende"] == DBNull.Value ? null : Convert.ToDateTime(row["Ende"]),
                         Pachtwert = Convert.ToDouble(row["Pachtwert"]),
                         Tauschpartner = row["Tauschpartner"].ToString()
                     };
@@ -598,7 +598,7 @@ namespace TerraAdmin
         /// <summary>
         /// Opens a separate connection on dbPath, then runs both DELETE statements in one command
         /// inside a transaction. The parcels are removed first, so none is left pointing at the
-        /// deleted person. The person's folder under the application directory is deleted after the
+        /// deleted person. The person's folder under DataPath/Personen is deleted after the
         /// commit, and any exception shows an error message that includes the exception text.
         /// </summary>
         public void DeletePersonAndRelatedFields(int personId, string kuerzel)
@@ -624,7 +624,7 @@ namespace TerraAdmin
                         trans.Commit();
 
                         // Löschen des Verzeichnisses der Person
-                        string personDirectoryPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Personen", kuerzel);
+                        string personDirectoryPath = Path.Combine(Properties.Settings.Default.DataPath, "Personen", kuerzel);
                         // The blank check matters: with an empty Kuerzel, Path.Combine returns the
                         // Personen folder itself, and the recursive delete would wipe every
                         // person's folder.
@@ -784,11 +784,7 @@ namespace TerraAdmin
                 switch (selectedItem.Tag.ToString())
                 {
                     case "Pachtabrechnung":
-                        PrintPachtverrechnung print = new PrintPachtverrechnung(dbManager, customMessage, YearTextBox.Text,
-                                                                                TransferDayComboBox.Text, TransferMonthComboBox.Text,
-                                                                                cbPaechterFilter.SelectedItem as ComboBoxItemData,
-                                                                                cbVerpaechterFilter.SelectedItem as ComboBoxItemData);
-                        print.CreateAndPrintPachtverrechnung(insertEmptyPage);
+                        CreatePrintPachtverrechnung().CreateAndPrintPachtverrechnung(insertEmptyPage);
                         break;
                     case "Verpächterlisten":
                         CreateAndPrintVerpaechterlisten();
@@ -808,8 +804,48 @@ namespace TerraAdmin
             }
         }
 
+        /// <summary>
+        /// Shows the chosen document on screen instead of printing it, built by the same methods as
+        /// the print and with the same messages.
+        /// </summary>
         private void PreviewButton_Click(object sender, RoutedEventArgs e)
         {
+            string documentType = (DocumentTypeComboBox.SelectedItem as ComboBoxItem)?.Tag.ToString();
+            if (documentType == "Pachtabrechnung")
+            {
+                ShowPreview(new DocumentViewer { Document = CreatePrintPachtverrechnung().CreatePachtverrechnung(InsertEmptyPageCheckBox.IsChecked == true) });
+            }
+            else if (documentType == "Verpächterlisten")
+            {
+                var document = CreateVerpaechterlisten();
+                if (document != null)
+                {
+                    ShowPreview(new FlowDocumentReader { Document = document });
+                }
+            }
+            else
+            {
+                MessageBox.Show(Application.Current.Resources["SelectPrintOptionMessage"].ToString(),
+                                Application.Current.Resources["HintTitle"].ToString(),
+                                MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+        }
+
+        private void ShowPreview(Control viewer)
+        {
+            var previewWindow = new Window { Title = "Vorschau", Content = viewer, Owner = this, Width = 900, Height = 1000 };
+            previewWindow.ShowDialog();
+        }
+
+        /// <summary>
+        /// The statement print for the values of the print panel and the current filters.
+        /// </summary>
+        private PrintPachtverrechnung CreatePrintPachtverrechnung()
+        {
+            return new PrintPachtverrechnung(dbManager, customMessage, YearTextBox.Text,
+                                             TransferDayComboBox.Text, TransferMonthComboBox.Text,
+                                             cbPaechterFilter.SelectedItem as ComboBoxItemData,
+                                             cbVerpaechterFilter.SelectedItem as ComboBoxItemData);
         }
 
         /// <summary>
@@ -869,12 +905,22 @@ namespace TerraAdmin
             }
         }
 
-        /// <summary>
-        /// Requires the tenant filter; without one it shows an error. The lessor filter plays no
-        /// part. The document is built from four blocks in order: tenant header with logo, tenant
-        /// address, title with the year text, and the table of that tenant's lessors.
-        /// </summary>
         private void CreateAndPrintVerpaechterlisten()
+        {
+            var document = CreateVerpaechterlisten();
+            if (document != null)
+            {
+                PrintDocument(document, Application.Current.Resources["PrintVerpaechterlisten"].ToString());
+            }
+        }
+
+        /// <summary>
+        /// Requires the tenant filter; without one it shows an error and returns null. The lessor
+        /// filter plays no part. The document is built from four blocks in order: tenant header
+        /// with logo, tenant address, title with the year text, and the table of that tenant's
+        /// lessors.
+        /// </summary>
+        private System.Windows.Documents.FlowDocument CreateVerpaechterlisten()
         {
             var selectedPaechter = cbPaechterFilter.SelectedItem as ComboBoxItemData;
             if (selectedPaechter != null && selectedPaechter.Id != 0)
@@ -903,13 +949,14 @@ namespace TerraAdmin
                 // Data Section
                 document.Blocks.Add(PrintSections.CreateVerpaechterDataSection(verpaechterList, dbManager));
 
-                PrintDocument(document, Application.Current.Resources["PrintVerpaechterlisten"].ToString());
+                return document;
             }
             else
             {
                 MessageBox.Show(Application.Current.Resources["SelectTenantMessage"].ToString(), 
                                 Application.Current.Resources["ErrorTitle"].ToString(),
                                 MessageBoxButton.OK, MessageBoxImage.Error);
+                return null;
             }
         }
 

@@ -1,7 +1,7 @@
 /*
- * Builds a WPF FixedDocument of lease statements and sends it to a print dialog, with one or more
+ * Builds a WPF FixedDocument of lease statements for a print dialog or a preview, with one or more
  * pages for each Paechter and Verpaechter pair that share at least one field.
- * CreateAndPrintPachtverrechnung walks every pair returned by DatabaseManager and turns each field
+ * CreatePachtverrechnung walks every pair returned by DatabaseManager and turns each field
  * into a semicolon-joined row string. CreatePachtverrechnungPages then lays out the fold marks,
  * header, addresses, title, introduction and table pages, followed by the total row, tax text,
  * custom message and footer. Whenever one of those closing sections is estimated not to fit, it
@@ -113,10 +113,18 @@ namespace TerraAdmin
 
         /// <summary>
         /// Builds the whole document in memory first and only then opens the print dialog, so
-        /// cancelling the dialog discards work that has already been done. With enableDuplex every
-        /// pair's block is padded to an even page count.
+        /// cancelling the dialog discards work that has already been done.
         /// </summary>
         public void CreateAndPrintPachtverrechnung(bool enableDuplex)
+        {
+            PrintFixedDocument(CreatePachtverrechnung(enableDuplex), enableDuplex);
+        }
+
+        /// <summary>
+        /// Builds the statements of all selected pairs, for printing or for the preview. With
+        /// enableDuplex every pair's block is padded to an even page count.
+        /// </summary>
+        public FixedDocument CreatePachtverrechnung(bool enableDuplex)
         {
             // FixedDocument erstellen
             var fixedDoc = new FixedDocument();
@@ -191,8 +199,7 @@ namespace TerraAdmin
                 }
             }
 
-            // Drucken des gesamten Dokuments
-            PrintFixedDocument(fixedDoc, enableDuplex);
+            return fixedDoc;
         }
 
         // Neue Methode, um den Gemeindenamen anhand des KG-Nummer zu bekommen

@@ -121,6 +121,8 @@ namespace TerraAdmin
                 textBox.Text = textBox.Text.Insert(caretIndex, droppedText);
                 textBox.CaretIndex = caretIndex + droppedText.Length;
                 textBox.Focus();
+                // Handled, so the TextBox does not insert the text a second time at the drop point.
+                e.Handled = true;
             }
         }
 
