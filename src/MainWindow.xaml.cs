@@ -470,6 +470,7 @@ namespace TerraAdmin
             {
                 var personEditWindow = new PersonEditWindow(dbPath, null);
                 personEditWindow.ShowDialog();
+                LoadFilterData(); // neue Person in die Filterlisten
             }
             else if (typDB == "feld")
             {
@@ -525,6 +526,7 @@ namespace TerraAdmin
                     personEditWindow.LoadPersonData(person);
                     if (personEditWindow.ShowDialog() == true)
                     {
+                        LoadFilterData(); // Rollen können sich geändert haben
                         DisplayDataGridContent(); // Datagrid aktualisieren
                     }
                 }
@@ -585,6 +587,7 @@ namespace TerraAdmin
                         // that person's parcels and folder; a parcel delete goes through
                         // dbManager.
                         DeletePersonAndRelatedFields(id, Convert.ToString(selectedRow["Kuerzel"]));
+                        LoadFilterData(); // gelöschte Person aus den Filterlisten
                     }
                     else
                     {
@@ -947,7 +950,7 @@ namespace TerraAdmin
                 document.Blocks.Add(PrintSections.CreateVerpaechterListeTitleSection(YearTextBox.Text));
 
                 // Data Section
-                document.Blocks.Add(PrintSections.CreateVerpaechterDataSection(verpaechterList, dbManager));
+                document.Blocks.Add(PrintSections.CreateVerpaechterDataSection(verpaechterList, dbManager, selectedPaechter.Id));
 
                 return document;
             }

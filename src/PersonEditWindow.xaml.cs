@@ -535,7 +535,7 @@ namespace TerraAdmin
                         // two decimals. CalculateTotalPachtwert reads parts 3 and 4 back by
                         // position.
                         List<string> feldDatenStrings = felderForCombination.ConvertAll(
-                        feld => $"{feld.GrundstueckNummer};{feld.KG};{feld.Bezeichnung};{feld.FlaecheInHa:F2};{feld.Betrag:F2}"
+                        feld => $"{feld.GrundstueckNummer};{dbManager.GetKatastralgemeindeByNummer(feld.KG)?.Name ?? feld.KG};{feld.Bezeichnung};{feld.FlaecheInHa:F2};{feld.Betrag:F2}"
                         );
 
                         // Generate the agreement document for the current "Paechter" and print it

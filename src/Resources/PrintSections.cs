@@ -927,7 +927,7 @@ namespace TerraAdmin.Resources
         }
 
         // Funktion zur Erstellung der Verpächterliste-Tabelle
-        public static Table CreateVerpaechterDataSection(List<VerpächterInfo> verpaechterList, DatabaseManager dbManager)
+        public static Table CreateVerpaechterDataSection(List<VerpächterInfo> verpaechterList, DatabaseManager dbManager, int paechterId)
         {
             // Unlike the parcel table, this table repeats no header between groups and has no
             // separate rule rows; each cell draws its own bottom line.
@@ -955,18 +955,22 @@ namespace TerraAdmin.Resources
 
             // Tabellendaten
             var dataRows = new TableRowGroup();
-            // Each owner costs one database call, and the returned fields for that PersonenID are
-            // summed into area and into area times rent per hectare. For example, fields of 2 ha
-            // at 300 and 1.5 ha at 200 give 3.50 ha and 900 in currency format. An owner with no
-            // fields still gets a row with zero totals, and an empty list leaves only the header.
+            // Each owner costs one database call, and of the returned fields for that PersonenID
+            // only those of the given tenant are summed into area and into area times rent per
+            // hectare. For example, fields of 2 ha at 300 and 1.5 ha at 200 give 3.50 ha and 900
+            // in currency format; the owner's fields with other tenants are left out. An owner
+            // with no such fields still gets a row with zero totals, and an empty list leaves only
+            // the header.
             foreach (var verpaechter in verpaechterList)
             {
-                // The totals reset for every owner, so each row shows only that owner's fields.
+                // The totals reset for every owner, so each row shows only that owner's fields
+                // with this tenant.
                 double totalFlaeche = 0;
                 double totalBetrag = 0;
 
                 foreach (var feldstueck in dbManager.GetFelderForCombinationByVerpaechter(verpaechter.PersonenID))
                 {
+                    if (feldstueck.PächterID != paechterId) continue; // nur Felder dieses Pächters
                     totalFlaeche += feldstueck.Flaeche;
                     totalBetrag += feldstueck.Flaeche * feldstueck.Pachtwert;
                 }
