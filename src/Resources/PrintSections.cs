@@ -955,12 +955,11 @@ namespace TerraAdmin.Resources
 
             // Tabellendaten
             var dataRows = new TableRowGroup();
-            // Each owner costs one database call, and of the returned fields for that PersonenID
-            // only those of the given tenant are summed into area and into area times rent per
-            // hectare. For example, fields of 2 ha at 300 and 1.5 ha at 200 give 3.50 ha and 900
-            // in currency format; the owner's fields with other tenants are left out. An owner
-            // with no such fields still gets a row with zero totals, and an empty list leaves only
-            // the header.
+            // Each owner costs one database call for that owner's fields with the given tenant,
+            // summed into area and into area times rent per hectare. For example, fields of 2 ha
+            // at 300 and 1.5 ha at 200 give 3.50 ha and 900 in currency format. An owner with no
+            // such fields still gets a row with zero totals, and an empty list leaves only the
+            // header.
             foreach (var verpaechter in verpaechterList)
             {
                 // The totals reset for every owner, so each row shows only that owner's fields
@@ -968,11 +967,10 @@ namespace TerraAdmin.Resources
                 double totalFlaeche = 0;
                 double totalBetrag = 0;
 
-                foreach (var feldstueck in dbManager.GetFelderForCombinationByVerpaechter(verpaechter.PersonenID))
+                foreach (var feld in dbManager.GetFelderForCombination(paechterId, verpaechter.PersonenID))
                 {
-                    if (feldstueck.PächterID != paechterId) continue; // nur Felder dieses Pächters
-                    totalFlaeche += feldstueck.Flaeche;
-                    totalBetrag += feldstueck.Flaeche * feldstueck.Pachtwert;
+                    totalFlaeche += feld.FlaecheInHa;
+                    totalBetrag += feld.FlaecheInHa * feld.Betrag;
                 }
 
                 var row = new TableRow();
