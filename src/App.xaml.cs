@@ -39,8 +39,22 @@ namespace TerraAdmin
             // responsive; the DataPath they set is in place before the UI part below runs.
             Task.Run(() =>
             {
-                MigrateSettings();
-                CheckAndCopyData();
+                try
+                {
+                    MigrateSettings();
+                    CheckAndCopyData();
+                }
+                catch (Exception ex)
+                {
+                    // Ohne Datenordner kein Start: Fehler zeigen und beenden, statt ewig den
+                    // Ladebildschirm stehen zu lassen.
+                    this.Dispatcher.Invoke(() =>
+                    {
+                        MessageBox.Show(ex.Message, Application.Current.Resources["ErrorTitle"].ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
+                        Shutdown();
+                    });
+                    return;
+                }
 
                 // Sicherstellen, dass der Code im UI-Thread ausgeführt wird
                 this.Dispatcher.Invoke(() =>

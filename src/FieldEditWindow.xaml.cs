@@ -113,14 +113,12 @@ namespace TerraAdmin
             {
                 if (IsEditMode)
                 {
-                    UpdateFeldstueck(grundstuecksnummern, flaechen);
+                    return UpdateFeldstueck(grundstuecksnummern, flaechen);
                 }
                 else
                 {
-                    ProcessAndSaveEntries(grundstuecksnummern, flaechen);
+                    return ProcessAndSaveEntries(grundstuecksnummern, flaechen);
                 }
-
-                return true;
             }
 
             return false;
@@ -245,7 +243,8 @@ namespace TerraAdmin
         /// </summary>
         /// <param name="grundstuecksnummern">Das Eingabefeld für die Grundstücksnummern.</param>
         /// <param name="flaechen">Das Eingabefeld für die Flächen.</param>
-        private void ProcessAndSaveEntries(string grundstuecksnummern, string flaechen)
+        /// <returns>False when parsing or the database failed; the error has been shown.</returns>
+        private bool ProcessAndSaveEntries(string grundstuecksnummern, string flaechen)
         {
             try
             {
@@ -283,12 +282,14 @@ namespace TerraAdmin
 
                 // The count in the message is the number of plot numbers processed.
                 MessageBox.Show(string.Format(Application.Current.Resources["FieldsSavedMessage"].ToString(), parsedGrundstuecksnummern.Length), Application.Current.Resources["SuccessTitle"].ToString(), MessageBoxButton.OK, MessageBoxImage.Information);
+                return true;
             }
             catch (Exception ex)
             {
-                // Parse and database exceptions are shown with their message and do not reach the
-                // caller.
+                // Parse and database exceptions are shown with their message; the caller gets
+                // false, so the window stays open with the input.
                 MessageBox.Show(string.Format(Application.Current.Resources["FieldsSaveErrorMessage"].ToString(), ex.Message), Application.Current.Resources["ErrorTitle"].ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
         }
 
@@ -309,7 +310,8 @@ namespace TerraAdmin
         /// </summary>
         /// <param name="grundstuecksnummer">Die aktualisierte Grundstücksnummer.</param>
         /// <param name="flaeche">Die aktualisierte Fläche.</param>
-        private void UpdateFeldstueck(string grundstuecksnummer, string flaeche)
+        /// <returns>False when parsing or the database failed; the error has been shown.</returns>
+        private bool UpdateFeldstueck(string grundstuecksnummer, string flaeche)
         {
             try
             {
@@ -335,10 +337,12 @@ namespace TerraAdmin
                 dbManager.UpdateFeldstueck(feldstueck);
 
                 MessageBox.Show(Application.Current.Resources["FieldUpdatedMessage"].ToString(), Application.Current.Resources["SuccessTitle"].ToString(), MessageBoxButton.OK, MessageBoxImage.Information);
+                return true;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(string.Format(Application.Current.Resources["FieldUpdateErrorMessage"].ToString(), ex.Message), Application.Current.Resources["ErrorTitle"].ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
         }
     }

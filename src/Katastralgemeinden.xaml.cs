@@ -131,7 +131,7 @@ namespace TerraAdmin
             }
             else
             {
-                MessageBox.Show(Application.Current.Resources["PleaseSelectEntryMessage"].ToString(), Application.Current.Resources["ErrorTitle"].ToString(), MessageBoxButton.OK, MessageBoxImage.Question);
+                MessageBox.Show(Application.Current.Resources["PleaseSelectEntryMessage"].ToString(), Application.Current.Resources["ErrorTitle"].ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

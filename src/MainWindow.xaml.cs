@@ -611,6 +611,7 @@ namespace TerraAdmin
                 conn.Open();
                 using (var trans = conn.BeginTransaction())
                 {
+                    bool committed = false;
                     try
                     {
                         // One parameter serves both statements; a parcel is removed if the person
@@ -625,6 +626,7 @@ namespace TerraAdmin
                         }
 
                         trans.Commit();
+                        committed = true;
 
                         // Löschen des Verzeichnisses der Person
                         string personDirectoryPath = Path.Combine(Properties.Settings.Default.DataPath, "Personen", kuerzel);
@@ -642,7 +644,8 @@ namespace TerraAdmin
                     }
                     catch (Exception ex)
                     {
-                        trans.Rollback();
+                        // Nach dem Commit (z. B. Ordner gesperrt) gibt es nichts mehr zurückzurollen.
+                        if (!committed) trans.Rollback();
                         System.Windows.MessageBox.Show(Application.Current.Resources["DeleteErrorMessage"].ToString() + ex.Message,
                                                        Application.Current.Resources["DeleteErrorTitle"].ToString(),
                                                        MessageBoxButton.OK, MessageBoxImage.Error);
@@ -1093,6 +1096,8 @@ namespace TerraAdmin
 
             if (isEnabled)
             {
+                // Erst lösen, damit der Handler auch bei wiederholter Rückkehr nur einmal hängt.
+                mainDataGrid.MouseDoubleClick -= MainDataGrid_MouseDoubleClick;
                 mainDataGrid.MouseDoubleClick += MainDataGrid_MouseDoubleClick;
             }
             else

@@ -247,23 +247,24 @@ namespace TerraAdmin
 
         private void ButtonCancel_Click(object sender, RoutedEventArgs e)
         {
-            // The caller gets the same DialogResult for cancel as for a save.
-            DialogResult = true;
+            DialogResult = false;
             Close();
         }
 
         /// <summary>
         /// Each keystroke starts its own delayed check. The text is captured before the 300 ms
-        /// wait, and the label shows whichever check finishes last. In edit mode, loading the
-        /// Kuerzel also starts a check after the constructor has set the label.
+        /// wait, and only a check whose text is still current sets the label. In edit mode the
+        /// Kuerzel is fixed and is its own, so no check runs and the constructor's label stays.
         /// </summary>
         private async void txtKuerzel_TextChanged(object sender, TextChangedEventArgs e)
         {
+            if (IsEditMode) return;
             string kuerzel = ((TextBox)sender).Text;
             await System.Threading.Tasks.Task.Delay(300); // Simple debounce
 
             // Green means the text is not found in the database, red means it is.
             bool kuerzelExists = await dbManager.CheckKuerzelExists(kuerzel);
+            if (kuerzel != txtKuerzel.Text) return; // veraltete Prüfung
             lblKuerzelStatus.Foreground = kuerzelExists ? Brushes.Red : Brushes.Green;
             lblKuerzelStatus.Content = kuerzelExists ?
                    this.FindResource("KuerzelAlreadyUsed").ToString() :
@@ -533,9 +534,9 @@ namespace TerraAdmin
                     {
                         // Each field becomes five semicolon-separated parts; area and amount use
                         // two decimals. CalculateTotalPachtwert reads parts 3 and 4 back by
-                        // position.
+                        // position, so a ';' in the number or description becomes a ','.
                         List<string> feldDatenStrings = felderForCombination.ConvertAll(
-                        feld => $"{feld.GrundstueckNummer};{dbManager.GetKatastralgemeindeByNummer(feld.KG)?.Name ?? feld.KG};{feld.Bezeichnung};{feld.FlaecheInHa:F2};{feld.Betrag:F2}"
+                        feld => $"{feld.GrundstueckNummer?.Replace(';', ',')};{dbManager.GetKatastralgemeindeByNummer(feld.KG)?.Name ?? feld.KG};{feld.Bezeichnung?.Replace(';', ',')};{feld.FlaecheInHa:F2};{feld.Betrag:F2}"
                         );
 
                         // Generate the agreement document for the current "Paechter" and print it

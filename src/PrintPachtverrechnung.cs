@@ -161,8 +161,8 @@ namespace TerraAdmin
                     if (felder.Count > 0)
                     {
                         // Each row is packed as "number;name;Bezeichnung;area;amount" and split
-                        // again on ';' in AddTableToFixedPage. A ';' inside any of the first three
-                        // values therefore shifts the columns.
+                        // again on ';' in AddTableToFixedPage, so a ';' in the number or
+                        // Bezeichnung becomes a ',' to keep the columns in place.
                         var feldDatenStrings = felder.ConvertAll(feld =>
                         {
                             // One database lookup per field, even when several fields share the
@@ -172,7 +172,7 @@ namespace TerraAdmin
                             // 500.00. Both numbers are formatted with two decimals in the current
                             // culture.
                             double betrag = feld.FlaecheInHa * feld.Betrag;
-                            return $"{feld.GrundstueckNummer};{gemeindeName};{feld.Bezeichnung};{feld.FlaecheInHa:F2};{betrag:F2}";
+                            return $"{feld.GrundstueckNummer?.Replace(';', ',')};{gemeindeName};{feld.Bezeichnung?.Replace(';', ',')};{feld.FlaecheInHa:F2};{betrag:F2}";
                         });
 
                         // Seite(n) für dieses Paar hinzufügen

@@ -108,8 +108,9 @@ namespace TerraAdmin
                 if (result == MessageBoxResult.Yes)
                 {
                     // The backup is named after the year being closed before the counter moves,
-                    // which is the name the reset handler later looks for.
-                    PerformYearChange(currentYear);
+                    // which is the name the reset handler later looks for. Without a backup the
+                    // year stays as it is.
+                    if (!PerformYearChange(currentYear)) return;
                     currentYear++;
                     tbyear.Text = currentYear.ToString();
                     // Saving after tbyear is updated persists the new year, because SaveSettings
@@ -131,9 +132,10 @@ namespace TerraAdmin
         /// <summary>
         /// The parameter hides the field and names the year being closed. Two copies are made
         /// before compaction, one into Backup named by that year and one beside the live file with
-        /// a .backup suffix, each replacing an older file of the same name.
+        /// a .backup suffix, each replacing an older file of the same name. A failure is shown and
+        /// gives false.
         /// </summary>
-        private void PerformYearChange(int currentYear)
+        private bool PerformYearChange(int currentYear)
         {
          try
          {
@@ -166,11 +168,14 @@ namespace TerraAdmin
             // Shows the closed year; the caller overwrites it with the incremented year right
             // after this returns.
             tbyear.Text = currentYear.ToString();
+            return true;
          }
-         catch (Exception)
+         catch (Exception ex)
          {
-            var message = Application.Current.Resources["ConfirmYearChangeMessage"].ToString();
-            var title = Application.Current.Resources["ConfirmationTitle"].ToString();
+            var message = ex.Message;
+            var title = Application.Current.Resources["ErrorTitle"].ToString();
+            MessageBox.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Error);
+            return false;
          }
         }
 
@@ -231,16 +236,16 @@ namespace TerraAdmin
         }
 
         /// <summary>
-        /// Reads every value from the controls; the day and month parses need a selected item in
-        /// each combo box.
+        /// Reads every value from the controls; a day or month combo box with no selected item
+        /// stores 0, as a stored 0 leaves it unselected.
         /// </summary>
         private void SaveSettings()
         {
             Settings.Default.DataPath = textBoxdata.Text;
             Settings.Default.Year = int.Parse(tbyear.Text);
             Settings.Default.InsertEmptyPage = InsertEmptyPageCheckBox.IsChecked ?? false;
-            Settings.Default.TransferDay = int.Parse(TransferDayComboBox.SelectedItem.ToString());
-            Settings.Default.TransferMonth = int.Parse(TransferMonthComboBox.SelectedItem.ToString());
+            Settings.Default.TransferDay = Convert.ToInt32(TransferDayComboBox.SelectedItem);
+            Settings.Default.TransferMonth = Convert.ToInt32(TransferMonthComboBox.SelectedItem);
             Settings.Default.Save();
         }
 
