@@ -234,14 +234,14 @@ namespace TerraAdmin
         {
             string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             string targetPath = Path.Combine(appDataPath, "TerraAdmin", "Data");
-            string databasePath1 = Path.Combine(appDataPath, "TerraAdmin", "Data", "Database");
+            string databasePath = Path.Combine(appDataPath, "TerraAdmin", "Data", "Database");
 
             // The bundled Data folder beside the executable is copied only when the per-user
             // folder is missing, so later starts keep the user's files.
             if (!Directory.Exists(targetPath))
             {
                 Directory.CreateDirectory(targetPath);
-                Directory.CreateDirectory(databasePath1);
+                Directory.CreateDirectory(databasePath);
 
                 string sourcePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
                 CopyDirectory(sourcePath, targetPath);

@@ -372,7 +372,7 @@ public class DatabaseManager
         // GetDateTime can parse them back.
         cmd.Parameters.AddWithValue("@Beginn", feldstueck.Beginn.ToString("yyyy-MM-dd"));
         // An open-ended lease has no Ende; binding DBNull stores SQL NULL, which
-        // GetFelderForCombinationByVerpaechter turns back into a null DateTime with IsDBNull.
+        // GetFelderForVerpaechter turns back into a null DateTime with IsDBNull.
         if (feldstueck.Ende != null)
         {
             cmd.Parameters.AddWithValue("@Ende", feldstueck.Ende.Value.ToString("yyyy-MM-dd"));
@@ -617,7 +617,7 @@ public class DatabaseManager
     /// BindPersonParameters, so the filter on 1 matches true. GetString throws on a row whose
     /// Kuerzel is NULL, and duplicate codes are kept.
     /// </summary>
-    public List<string> GetPächterKürzelListe1()
+    public List<string> GetPächterKürzelTexte()
     {
         var kürzelListe = new List<string>();
         string sql = "SELECT Kuerzel FROM Personen WHERE IstPaechter = 1";
@@ -640,10 +640,10 @@ public class DatabaseManager
     }
 
     /// <summary>
-    /// Same as GetPächterKürzelListe1 but filtered on the lessor flag; a person with both flags
+    /// Same as GetPächterKürzelTexte but filtered on the lessor flag; a person with both flags
     /// appears in both lists.
     /// </summary>
-    public List<string> GetVerpächterKürzelListe1()
+    public List<string> GetVerpächterKürzelTexte()
     {
         var kürzelListe = new List<string>();
         string sql = "SELECT Kuerzel FROM Personen WHERE IstVerpaechter = 1";
@@ -694,7 +694,7 @@ public class DatabaseManager
     /// <summary>
     /// Community names only; GetGemeindeListe returns the same names paired with their ids.
     /// </summary>
-    public List<string> GetGemeindeListe1()
+    public List<string> GetGemeindeNamen()
     {
         var gemeindeListe = new List<string>();
         string sql = "SELECT Name FROM Kastralgemeinden";
@@ -1276,10 +1276,9 @@ public class DatabaseManager
 
 
     /// <summary>
-    /// Despite the name, filters only by lessor and returns parcels from every lessee of that
-    /// lessor.
+    /// Filters only by lessor and returns parcels from every lessee of that lessor.
     /// </summary>
-    public List<Feldstueck> GetFelderForCombinationByVerpaechter(int verpaechterId)
+    public List<Feldstueck> GetFelderForVerpaechter(int verpaechterId)
     {
         List<Feldstueck> felder = new List<Feldstueck>();
         using (var conn = new SQLiteConnection($"Data Source={dbPath};Version=3;"))

@@ -658,7 +658,7 @@ namespace TerraAdmin
         /// Opens the cadastral community dialog on the active database; the grid is not refreshed
         /// afterwards.
         /// </summary>
-        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        private void KatastralgemeindenMenuItem_Click(object sender, RoutedEventArgs e)
         {
             var katastralgemeindenWindow = new Katastralgemeinden(dbPath);
             katastralgemeindenWindow.ShowDialog();
@@ -1133,8 +1133,8 @@ namespace TerraAdmin
 
         private void LicenseMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            LicenseWindow licensewindow  = new LicenseWindow();
-            licensewindow.ShowDialog();
+            LicenseWindow licenseWindow = new LicenseWindow();
+            licenseWindow.ShowDialog();
         }
 
         /// <summary>

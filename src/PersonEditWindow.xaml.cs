@@ -615,9 +615,9 @@ namespace TerraAdmin
                 // The strings were written with the current culture, and TryParse reads them with
                 // the same culture.
                 double.TryParse(parts[3], out double flaecheInHa);
-                double.TryParse(parts[4], out double uhrWert);
+                double.TryParse(parts[4], out double betrag);
 
-                double pachtwert = flaecheInHa * uhrWert;
+                double pachtwert = flaecheInHa * betrag;
                 total += pachtwert;
             }
 

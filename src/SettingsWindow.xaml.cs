@@ -261,7 +261,7 @@ namespace TerraAdmin
          Close();
         }
 
-        private void buttoncancle_Click(object sender, RoutedEventArgs e)
+        private void buttoncancel_Click(object sender, RoutedEventArgs e)
         {
             // Schließen des Einstellungsfensters ohne Speichern
             Close();

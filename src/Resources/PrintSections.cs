@@ -45,7 +45,7 @@ namespace TerraAdmin.Resources
         /// Used only for the small underlined sender line in the address block and for the tax
         /// exemption note; no setter changes it.
         /// </summary>
-        private static double returnadressFontSize = 10;
+        private static double returnAddressFontSize = 10;
         private static double headerFontSize = 14;  // Variable für Header-Schriftgröße
         /// <summary>
         /// Read by both the statement title and the contract heading, so SetTitleFont changes both.
@@ -176,7 +176,7 @@ namespace TerraAdmin.Resources
             var paechterAddress = new TextBlock()
             {
                 Text = $"{paechterName}, {paechterStrasse}, {paechterPLZ} {paechterOrt}",
-                FontSize = returnadressFontSize,
+                FontSize = returnAddressFontSize,
                 FontFamily = defaultFontFamily,
                 TextDecorations = TextDecorations.Underline,
                 Margin = new Thickness(0, 0, 0, 20)
@@ -310,7 +310,7 @@ namespace TerraAdmin.Resources
 
 
         // Funktion zur Erstellung der Tabelle
-        public static Table CreateTableSection(List<string> feldDaten, int pageNumber, int TableFirstSite, int TableSecondeSite)
+        public static Table CreateTableSection(List<string> feldDaten, int pageNumber, int rowsFirstPage, int rowsOtherPages)
         {
             // CellSpacing 0 lets the one-pixel top borders of the rule rows join into a continuous
             // line across all five columns.
@@ -339,11 +339,11 @@ namespace TerraAdmin.Resources
             double gesamtBetrag = 0;
 
             int rowCount = 0; // Zählt die Zeilen auf der aktuellen Seite
-            // With TableFirstSite 10, TableSecondeSite 20 and pageNumber 1, rows 1 to 10 go into
+            // With rowsFirstPage 10, rowsOtherPages 20 and pageNumber 1, rows 1 to 10 go into
             // the first group and the eleventh row opens a second group with a repeated header.
             // Every later group holds up to 20 rows. If pageNumber starts above 1, every group
-            // uses TableSecondeSite.
-            int rowsPerPage = pageNumber == 1 ? TableFirstSite : TableSecondeSite; // Zeilen pro Seite: erste Seite bzw. Folgeseiten
+            // uses rowsOtherPages.
+            int rowsPerPage = pageNumber == 1 ? rowsFirstPage : rowsOtherPages; // Zeilen pro Seite: erste Seite bzw. Folgeseiten
 
             foreach (var eintrag in feldDaten)
             {
@@ -357,7 +357,7 @@ namespace TerraAdmin.Resources
                     group.Rows.Add(CreateLineRow());  // Abschlusszeile am Ende der Tabelle
                     table.RowGroups.Add(group);
                     pageNumber++;
-                    rowsPerPage = pageNumber == 1 ? TableFirstSite : TableSecondeSite; // Zeilen pro Seite anpassen
+                    rowsPerPage = pageNumber == 1 ? rowsFirstPage : rowsOtherPages; // Zeilen pro Seite anpassen
                     // The header row for the new group is rebuilt and then copied with Clone,
                     // because the new row already belongs to its own row group and a TableRow can
                     // have only one parent. The rule after it matches the one CreateHeaderGroup
@@ -551,7 +551,7 @@ namespace TerraAdmin.Resources
             return new BlockUIContainer(new TextBlock()
             {
                 Text = taxExemptionText,
-                FontSize = returnadressFontSize,
+                FontSize = returnAddressFontSize,
                 TextAlignment = TextAlignment.Center,
                 Margin = new Thickness(0, 10, 0, 10)
             });

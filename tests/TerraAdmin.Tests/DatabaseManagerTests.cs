@@ -132,8 +132,8 @@ namespace TerraAdmin.Tests
             int b = AddPerson("B", paechter: true, verpaechter: true);
             AddPerson("N", paechter: false, verpaechter: false);
 
-            Assert.Equal(new[] { "P", "B" }, db.GetPächterKürzelListe1());
-            Assert.Equal(new[] { "V", "B" }, db.GetVerpächterKürzelListe1());
+            Assert.Equal(new[] { "P", "B" }, db.GetPächterKürzelTexte());
+            Assert.Equal(new[] { "V", "B" }, db.GetVerpächterKürzelTexte());
             Assert.Equal(new[] { p, b }, db.GetPächterKürzelListe().Select(i => i.Id));
             Assert.Equal(new[] { v, b }, db.GetVerpächterKürzelListe().Select(i => i.Id));
             Assert.Equal(new[] { p, b }, db.GetAllPaechter().Select(x => x.PersonenID));
@@ -153,7 +153,7 @@ namespace TerraAdmin.Tests
 
             Assert.Equal(new DateTime(2030, 9, 30), Convert.ToDateTime(FeldRow(mitEnde)["Ende"]));
             Assert.Equal(DBNull.Value, FeldRow(ohneEnde)["Ende"]);
-            var felder = db.GetFelderForCombinationByVerpaechter(v);
+            var felder = db.GetFelderForVerpaechter(v);
             Assert.Equal(new DateTime?[] { new DateTime(2030, 9, 30), null }, felder.Select(f => f.Ende));
             Assert.Equal(new DateTime(2024, 10, 1), felder[0].Beginn);
         }
@@ -224,7 +224,7 @@ namespace TerraAdmin.Tests
             db.UpdateKastralgemeinde(new Kastralgemeinde { GemeindeID = au, Postleitzahl = "4321", KG_Nr = "66", Name = "Aue", Land = "OÖ" });
             var gemeinde = db.GetKatastralgemeindeByNummer(au.ToString());
             Assert.Equal(("4321", "66", "Aue", "OÖ"), (gemeinde.Postleitzahl, gemeinde.KG_Nr, gemeinde.Name, gemeinde.Land));
-            Assert.Equal(new[] { "Aue" }, db.GetGemeindeListe1());
+            Assert.Equal(new[] { "Aue" }, db.GetGemeindeNamen());
             Assert.Equal(au, db.GetGemeindeListe().Single().Id);
 
             db.DeleteKastralgemeinde(au);
@@ -297,7 +297,7 @@ namespace TerraAdmin.Tests
             AddFeld(p, v, g, "3");
             AddFeld(b, b, g, "4");
 
-            Assert.Equal(new[] { "1", "4" }, db.GetFelderForCombinationByVerpaechter(b).Select(f => f.Grundstuecksnummer));
+            Assert.Equal(new[] { "1", "4" }, db.GetFelderForVerpaechter(b).Select(f => f.Grundstuecksnummer));
             Assert.Equal(new[] { "1", "2", "4" }, db.GetFelderForPerson("B").AsEnumerable().Select(r => r["Grundstuecksnummer"].ToString()));
             Assert.Empty(db.GetFelderForPerson("X").Rows.Cast<DataRow>());
         }
