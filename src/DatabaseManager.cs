@@ -577,15 +577,13 @@ public class DatabaseManager
                     {
                         // GemeindeID is not copied into the object, only the four text columns;
                         // GetString throws if any of them is NULL in the stored row.
-                        Kastralgemeinde gemeinde = new Kastralgemeinde
+                        return new Kastralgemeinde
                         {
                             Name = reader.GetString(reader.GetOrdinal("Name")),
                             KG_Nr = reader.GetString(reader.GetOrdinal("KG_Nr")),
                             Postleitzahl = reader.GetString(reader.GetOrdinal("Postleitzahl")),
                             Land = reader.GetString(reader.GetOrdinal("Land"))
                         };
-
-                        return gemeinde;
                     }
                 }
             }
@@ -855,14 +853,14 @@ public class DatabaseManager
             conn.Open();
             using (var cmd = new SQLiteCommand(conn))
             {
-                // 2. SQL-Update-Anweisung für den Pachtwert
+                // SQL-Update-Anweisung für den Pachtwert
                 cmd.CommandText = "UPDATE Feldstuecke SET Pachtwert = @Pachtwert WHERE FeldstueckID = @FeldstueckID";
 
-                // 3. Parameter festlegen
+                // Parameter festlegen
                 cmd.Parameters.AddWithValue("@Pachtwert", neuerPachtwert);
                 cmd.Parameters.AddWithValue("@FeldstueckID", feldstueckId);
 
-                // 4. Ausführung
+                // Ausführung
                 cmd.ExecuteNonQuery();
             }
         }
@@ -1307,7 +1305,7 @@ public class DatabaseManager
                             KastralgemeindeID = reader.GetInt32(5),
                             Flaeche = reader.GetDouble(6),
                             Beginn = reader.GetDateTime(7),
-                            Ende = reader.IsDBNull(8) ? null : (DateTime?)reader.GetDateTime(8),
+                            Ende = reader.IsDBNull(8) ? null : reader.GetDateTime(8),
                             Pachtwert = reader.GetDouble(9),
                             Tauschpartner = reader.GetString(10),
                         });

@@ -725,15 +725,14 @@ namespace TerraAdmin
         /// </summary>
         private void UpdatePrintMenuItemVisibility(bool visible = false)
         {
-            var printMenuItem = (System.Windows.Controls.MenuItem)FindName("PrintSettings");
             if (typDB == "feld")
             {
-                printMenuItem.IsEnabled = true;
+                PrintSettings.IsEnabled = true;
                 TogglePrintSettings(false);
             }
             else
             {
-                printMenuItem.IsEnabled = false;
+                PrintSettings.IsEnabled = false;
                 TogglePrintSettings(false);
             }
         }
@@ -1065,8 +1064,7 @@ namespace TerraAdmin
                 if (openFileDialog.ShowDialog() == true)
                 {
                     // Datenbankdatei auswählen und Datenbank aktualisieren
-                    string selectedDataFile = openFileDialog.FileName;
-                    dbPath = selectedDataFile;
+                    dbPath = openFileDialog.FileName;
                     SetBackUpEditMode(false); // Bearbeitungsmodus für Backup-Datenbank deaktivieren
                     LoadDatabase();
                 }

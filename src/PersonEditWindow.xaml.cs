@@ -544,7 +544,7 @@ namespace TerraAdmin
 
                         // Each tenant's agreement gets its own print dialog, so the user confirms
                         // or cancels each printout separately.
-                        PrintDocument(document, $"Pachtvereinbarung Drucken");
+                        PrintDocument(document, "Pachtvereinbarung Drucken");
                     }
 
                 }
@@ -590,9 +590,7 @@ namespace TerraAdmin
             document.Blocks.Add(PrintSections.CreateEinleitungSection());
             document.Blocks.Add(PrintSections.CreatePaechterVerpaechterText());
             document.Blocks.Add(PrintSections.CreateTableSection(feldDatenStrings, 1, 42 , 70));
-            Section pachtbedingungenSection = PrintSections.CreatePachtbedingungenSection(paechter.Vorname + " " + paechter.Nachname, verpaechter.Vorname + " " + verpaechter.Nachname, totalPachtwert, DateTime.Now, verpaechter.Kuerzel);
-
-            document.Blocks.Add(pachtbedingungenSection);
+            document.Blocks.Add(PrintSections.CreatePachtbedingungenSection(paechter.Vorname + " " + paechter.Nachname, verpaechter.Vorname + " " + verpaechter.Nachname, totalPachtwert, DateTime.Now, verpaechter.Kuerzel));
             // The signature place is the tenant's town, with the date captured at the start of
             // this method.
             document.Blocks.Add(PrintSections.CreateOrtDatumUnterschriftSection(paechter.Ort, today));

@@ -208,7 +208,7 @@ namespace TerraAdmin
             // If no Katastralgemeinde matches, the raw kgNummer is printed in the KG column
             // instead of a name.
             var kg = dbManager.GetKatastralgemeindeByNummer(kgNummer);
-            return kg != null ? kg.Name : kgNummer.ToString(); // Falls der Name nicht gefunden wird, Zahl zurückgeben
+            return kg != null ? kg.Name : kgNummer; // Falls der Name nicht gefunden wird, Zahl zurückgeben
         }
 
         // Methode zur Erstellung der Seiten für eine Pachtverrechnung
@@ -238,8 +238,6 @@ namespace TerraAdmin
                     Height = 1056, // A4-Höhe
                 };
 
-                // Aktualisieren der aktuellen Seite
-                var currentVerpaechter = verpaechter;
                 // The cursor is reset for every table page; unlike CreateNewPage, this loop goes
                 // on to add a title and a table to the page.
                 globalYPosition = StartYPosition;
@@ -249,7 +247,7 @@ namespace TerraAdmin
                 AddFoldMarkers(fixedPage);
 
                 // Seitenkopf hinzufügen
-                AddHeaderToFixedPage(fixedPage, paechter, currentVerpaechter);
+                AddHeaderToFixedPage(fixedPage, paechter, verpaechter);
 
                 // Datum und Ort auf der ersten Seite hinzufügen
                 if (pageIndex == 0)
@@ -265,19 +263,19 @@ namespace TerraAdmin
                 if (pageIndex == 0)
                 {
                     AddSenderAddressToFixedPage(fixedPage, paechter);
-                    AddVerpaechterAddressToFixedPage(fixedPage, currentVerpaechter);
+                    AddVerpaechterAddressToFixedPage(fixedPage, verpaechter);
                     AddTitleToFixedPage(fixedPage);
 
                     // Only ZahlartCode 1 selects the transfer text and the IBAN/BIC block; every
                     // other code prints the cash sentence.
-                    bool isTransfer = currentVerpaechter.ZahlartCode == 1;
+                    bool isTransfer = verpaechter.ZahlartCode == 1;
                     // The year in the transfer date is the current year, not yearText.
                     string transferDate = $"{transferDay}.{transferMonth}.{DateTime.Now.Year}";
                     AddIntroductionToFixedPage(fixedPage, isTransfer, transferDate);
 
                     if (isTransfer)
                     {
-                        AddIBANBICToFixedPage(fixedPage, currentVerpaechter);
+                        AddIBANBICToFixedPage(fixedPage, verpaechter);
                     }
 
                 }
@@ -323,8 +321,7 @@ namespace TerraAdmin
             }
 
             // Summenzeile hinzufügen
-            var finalPageObj = pages.Last();
-            FixedPage finalPage = finalPageObj.Child;
+            FixedPage finalPage = pages.Last().Child;
 
             // Verwenden Sie die geschätzte Zeilenhöhe für die Summenzeile
             double totalRowHeight = CalculateTotalRowHeight();
@@ -787,7 +784,7 @@ namespace TerraAdmin
 
             // The grid is positioned only after this step, so its top sits 25 below the cursor as
             // it was on entry.
-            globalYPosition += 25; // // Verschieben Sie globalYPosition nach der Header-Zeile, um Platz zu schaffen
+            globalYPosition += 25; // Verschieben Sie globalYPosition nach der Header-Zeile, um Platz zu schaffen
 
             // Tabelle: Zeilen für Felder
             foreach (var feldData in feldDatenStrings)

@@ -139,7 +139,7 @@ namespace TerraAdmin
         {
          try
          {
-            string currentYearOriginalFile = System.IO.Path.Combine(System.IO.Path.Combine(TerraAdmin.Properties.Settings.Default.DataPath, "Database", "TerraAdminDB.sqlite"));
+            string currentYearOriginalFile = System.IO.Path.Combine(TerraAdmin.Properties.Settings.Default.DataPath, "Database", "TerraAdminDB.sqlite");
             string backupFolder = System.IO.Path.Combine(dataPath, "Backup");
             string backupFile = $"{backupFolder}/{currentYear}.sqlite";
             string backupAsActive = currentYearOriginalFile + ".backup";
@@ -172,9 +172,7 @@ namespace TerraAdmin
          }
          catch (Exception ex)
          {
-            var message = ex.Message;
-            var title = Application.Current.Resources["ErrorTitle"].ToString();
-            MessageBox.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Error);
+            MessageBox.Show(ex.Message, Application.Current.Resources["ErrorTitle"].ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
             return false;
          }
         }

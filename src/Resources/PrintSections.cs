@@ -643,7 +643,7 @@ namespace TerraAdmin.Resources
             var verpaechterInfo = new Run($"{verpaechterName}\n");
             // The address is inserted as given, so a multi-line address needs embedded line
             // breaks. The label's two line breaks leave a blank line before the name.
-            var verpaechterAddressInfo = new Run($"{verpaechterAddress}");
+            var verpaechterAddressInfo = new Run(verpaechterAddress);
 
             verpaechterText.Inlines.Clear();
             // Only the label run carries bold and underline; the name and address runs take the
@@ -669,7 +669,7 @@ namespace TerraAdmin.Resources
 
             // Pächter-Informationen normalisiert
             var paechterInfo = new Run($"{paechterName}\n");
-            var paechterAddressInfo = new Run($"{paechterAddress}");
+            var paechterAddressInfo = new Run(paechterAddress);
 
             paechterText.Inlines.Clear();
             paechterText.Inlines.Add(paechterLabel);
@@ -746,8 +746,6 @@ namespace TerraAdmin.Resources
             string platzhalterPachtwert = GetDynamicResourceValue("PlatzhalterPachtwert");
             string platzhalterBeginndatum = GetDynamicResourceValue("PlatzhalterBeginndatum");
 
-            string paechterNameWert = paechterName;
-            string verpaechterNameWert = verpaechterName;
             // The start date uses the culture's short date format, and the rent value uses C2
             // currency format. pachtwert is inserted as one figure and is not multiplied by any
             // area.
@@ -764,13 +762,13 @@ namespace TerraAdmin.Resources
                     // The replacements run one after another on the already changed line. Text
                     // inserted by an earlier replacement, such as a name that contains a later
                     // placeholder, is therefore replaced again.
-                    string zeileMitWerten = zeile.Replace(platzhalterPaechter, paechterNameWert)
-                                                 .Replace(platzhalterVerpaechter, verpaechterNameWert)
+                    string zeileMitWerten = zeile.Replace(platzhalterPaechter, paechterName)
+                                                 .Replace(platzhalterVerpaechter, verpaechterName)
                                                  .Replace(platzhalterPachtwert, pachtwertWert)
                                                  .Replace(platzhalterBeginndatum, beginndatumWert);
                     // Each remaining line becomes its own bulleted paragraph in the default font,
                     // in file order.
-                    var paragraph = new Paragraph(new Run(("• " + zeileMitWerten)))
+                    var paragraph = new Paragraph(new Run("• " + zeileMitWerten))
                     {
                         FontFamily = defaultFontFamily,
                         FontSize = defaultFontSize
